@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CharacterInfo : ScriptableObject
+{
+    public Material skinMaterial;
+}
