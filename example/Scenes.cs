@@ -143,10 +143,10 @@ public static class Scenes
 
     private static void Loader()
     {
-        GameObject loader = Make("LevelLoader");
-        loader.AddComponent<Animator>();
-        loader.AddComponent<LevelLoader>().raceScenes = new LevelLoader.Range { first = 1, last = 2 };
-        loader.GetComponent<LevelLoader>().bonusScenes = new LevelLoader.Range { first = Bonus, last = Bonus };
+        LevelLoader loader = Make("LevelLoader").AddComponent<LevelLoader>();
+        loader.gameObject.AddComponent<Animator>();
+        loader.raceScenes = new LevelLoader.Range { first = 1, last = 2 };
+        loader.bonusScenes = new LevelLoader.Range { first = Bonus, last = Bonus };
     }
 
     private static void BuyGame()

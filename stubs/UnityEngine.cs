@@ -99,7 +99,7 @@ public class GameObject : Object
     public string tag = "Untagged";
     public int layer;
 
-    public GameObject(string name = "New Game Object")
+    public GameObject(string name)
     {
         this.name = name;
         all.Add(this);
@@ -162,7 +162,7 @@ public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
-    public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+    public string tag => gameObject.tag;
     public override string name { get => gameObject.name; set => gameObject.name = value; }
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
@@ -218,7 +218,7 @@ public class Transform : Component
     public Vector3 forward
     {
         get => rotation * Vector3.forward;
-        set { if (value != Vector3.zero) rotation = Quaternion.LookRotation(value); }
+        set { if (value.magnitude > 1e-5f) rotation = Quaternion.LookRotation(value); }
     }
 
     public Vector3 right => rotation * new Vector3(1, 0, 0);
@@ -243,14 +243,11 @@ public struct Vector3
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => a * (1 / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
 }
 
 public struct Quaternion
@@ -308,7 +305,6 @@ public static class Time
 {
     public static int frameCount { get; internal set; }
     public static float fixedDeltaTime => 0.02f;
-    public static float deltaTime => fixedDeltaTime;
     public static float time => frameCount * fixedDeltaTime;
 }
 
