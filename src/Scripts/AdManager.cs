@@ -20,19 +20,19 @@ public class AdManager : MonoBehaviour
     public void ShowAD()
     {
         Debug.Log("-------------广告-------------");
-        using (AndroidJavaClass testJC = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject jo1 = testJC.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
-            jo1.Call("ShowAD");
+            activity.Call("ShowAD");
         }
     }
     public void ShowSkinAD(string skinName)
     {
         Debug.Log("-------------皮肤广告-------------");
-        using (AndroidJavaClass testJC = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject jo1 = testJC.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
-            jo1.Call("ShowSkinAD", skinName);
+            activity.Call("ShowSkinAD", skinName);
         }
     }
     public void PlaySkinADSuccess(string skinName)
@@ -51,10 +51,10 @@ public class AdManager : MonoBehaviour
     public void NeedBuyGame()
     {
         Debug.Log("-------------购买游戏-------------");
-        using (AndroidJavaClass testJC = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject jo1 = testJC.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
-            jo1.Call("NeedBuyGame");
+            activity.Call("NeedBuyGame");
         }
     }
     public void BuyGameSuccess()

@@ -142,7 +142,7 @@ public class CharacterController : MonoBehaviour
     }
     public void Revive()
     {
-        movementType = MovementType.OnTrack; ;
+        movementType = MovementType.OnTrack;
 
         foreach (Rigidbody rb in myRBs)
         {
