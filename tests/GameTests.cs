@@ -9,12 +9,12 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/JOBS.md, with the rules it rests on; each drives the scripts on the example's scenes.
-public class JobTests
+// What the game does, with the rules it rests on; each test drives the scripts on the example's scenes.
+public class GameTests
 {
     private readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         PlayerPrefs.DeleteAll();
